@@ -56,7 +56,9 @@ namespace KAcReporBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces com. Calls made after this go to the new channel.
+            // Replaces com. Calls made after this go to the new channel. The old channel, if any, is
+            // aborted first so that it does not stay open.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KAcReporBD.ServiceReference.IKAcReporWCF>(valueA, valueB).Channel;
         }
 
