@@ -15,7 +15,7 @@ namespace KAcReporBD
         /// Must be called before any other member, because every call goes through the channel it
         /// creates.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String server, String service);
 
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);

@@ -36,7 +36,7 @@ namespace KAcReporBD
             // The channel must be replaced before logging in, because ProgramLogin runs on com.
             // The contract requires a session, so a new channel is a new session and the login has
             // to be repeated on it.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // This login stores g_data_in again, with the same value it already holds.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -51,15 +51,15 @@ namespace KAcReporBD
         /// The two values are kept so InicializaServer can build the same channel again after a
         /// failure.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String server, String service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
             // Replaces com. Calls made after this go to the new channel. The old channel, if any, is
             // aborted first so that it does not stay open.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KAcReporBD.ServiceReference.IKAcReporWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KAcReporBD.ServiceReference.IKAcReporWCF>(server, service).Channel;
         }
 
 
@@ -74,8 +74,8 @@ namespace KAcReporBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_server;
+        private String g_service;
         #endregion
 
         /// <summary>
