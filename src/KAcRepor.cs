@@ -90,7 +90,7 @@ namespace KAcReporBD
                 Object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a Null variant
                 // rather than an empty object.
-                return data == null ? DBNull.Value : (Object)data;
+                return data == null ? DBNull.Value : data;
             }
             // fault exception en canal
             catch (FaultException FaultEx)
@@ -103,14 +103,14 @@ namespace KAcReporBD
             {
                 InicializaServer();
                 Object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return data == null ? DBNull.Value : (Object)data;
+                return data == null ? DBNull.Value : data;
 
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 Object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return data == null ? DBNull.Value : (Object)data;
+                return data == null ? DBNull.Value : data;
             }
             catch (Exception e)
             {
@@ -345,9 +345,8 @@ namespace KAcReporBD
                 g_data_in = p_data_in;                
                 // The input must be an object[]. Any other type ends in the general handler as a
                 // COMException.
-                Object[] obj = (object[])p_data_in;
                 Object[] wObj;
-                int result = com.ProgramLogin(obj, out wObj, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out wObj, out p_txtError);
                 p_data_out = wObj;
                 return result;
 
@@ -479,9 +478,8 @@ namespace KAcReporBD
         {
             try
             {
-                Object[] obj = (object[])pArrPrograma;
                 Object[] wObj;
-                com.BuscarPathProgramaArreglo(obj, pStParams, pStTipUsua, pStCodUsua, out wObj);                
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out wObj);                
                 pDataOUT = wObj;
             }
             catch (FaultException FaultEx)
@@ -509,9 +507,7 @@ namespace KAcReporBD
         {
             try
             {
-                Object[] wDataIn = (object[])pDataIN;
-                Int32 result = com.GenerarRMT(wDataIn);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException FaultEx)
             {
@@ -538,8 +534,7 @@ namespace KAcReporBD
         {
             try
             {
-                Object[] wDataIn = (object[])pDataIN;
-                com.AsignaEmpresa(wDataIn);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException FaultEx)
             {
@@ -565,16 +560,12 @@ namespace KAcReporBD
         /// </summary>
         public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError)
         {
-            Object[] wDataIn;
             Int32 result;
             Object[] wObj;
-            Int32 Result;
-            Object[] wObj2;
 
             try
             {
-                wDataIn = (object[])pDataIN;
-                result = com.EjecutarSQL(wDataIn, out wObj, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out wObj, out pStError);
                 pDataOUT = wObj;
                 return result;
             }
@@ -586,21 +577,17 @@ namespace KAcReporBD
             {
                 InicializaServer();
 
-                // The cast is repeated because wDataIn is not definitely assigned when the catch
-                // block is entered.
-                wDataIn = (object[])pDataIN;
-                Result = com.EjecutarSQL(wDataIn, out wObj2, out pStError);
-                pDataOUT = wObj2;
-                return Result;
+                result = com.EjecutarSQL((object[])pDataIN, out wObj, out pStError);
+                pDataOUT = wObj;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                wDataIn = (object[])pDataIN;
-                Result = com.EjecutarSQL(wDataIn, out wObj2, out pStError);
-                pDataOUT = wObj2;
-                return Result;
+                result = com.EjecutarSQL((object[])pDataIN, out wObj, out pStError);
+                pDataOUT = wObj;
+                return result;
 
             }
             catch (Exception e)
