@@ -36,7 +36,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job01_LoginStartsTheSession()
+        public void LoginStartsTheSession()
         {
             using KAcRepor repor = Open(standIn.Server);
             Assert.Equal(0, repor.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
@@ -45,7 +45,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job02_GetRecordsSendsOneValueAsAnArrayAndHandsParamsBackEmpty()
+        public void GetRecordsSendsOneValueAsAnArrayAndHandsParamsBackEmpty()
         {
             using KAcRepor repor = Login();
             object param = 5;
@@ -55,7 +55,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job03_ApplyUpdatesGivesDBNullForANullAnswer()
+        public void ApplyUpdatesGivesDBNullForANullAnswer()
         {
             using KAcRepor repor = Login();
             Assert.Equal(DBNull.Value, repor.AS_ApplyUpdates("Employees", "delta", 0, out count, ref owner));
@@ -64,7 +64,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job04_ProviderInformation()
+        public void ProviderInformation()
         {
             using KAcRepor repor = Login();
             owner = "x";
@@ -73,7 +73,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job05_ProviderRequests()
+        public void ProviderRequests()
         {
             using KAcRepor repor = Login();
             Assert.Equal("Employees|{''}", repor.AS_DataRequest("Employees", DBNull.Value));
@@ -84,7 +84,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job06_RunSql()
+        public void RunSql()
         {
             using KAcRepor repor = Login();
             Assert.Equal(0, repor.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
@@ -93,7 +93,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job07_GenericSendsDBNullAsEmptyString()
+        public void GenericSendsDBNullAsEmptyString()
         {
             using KAcRepor repor = Login();
             Assert.Equal(1, repor.Generic(DBNull.Value, out dataOut));
@@ -101,14 +101,14 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job08_ServerDate()
+        public void ServerDate()
         {
             using KAcRepor repor = Login();
             Assert.InRange(repor.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
         [Fact]
-        public void Job09_ProgramPathsAndExits()
+        public void ProgramPathsAndExits()
         {
             using KAcRepor repor = Login();
             repor.BuscarPathProgramaArreglo(new object[] { "NOM01" }, "p=1", "A", "ana", out dataOut);
@@ -118,7 +118,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job10_CompanyAndRmt()
+        public void CompanyAndRmt()
         {
             using KAcRepor repor = Login();
             repor.AsignaEmpresa(new object[] { "07" });
@@ -127,14 +127,14 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job11_ServiceFaultIsACOMExceptionWithTheFaultText()
+        public void ServiceFaultIsACOMExceptionWithTheFaultText()
         {
             using KAcRepor repor = Open(standIn.Server);
             Assert.Equal(NoSession, Assert.Throws<COMException>(() => repor.Generic(new object[] { 1 }, out dataOut)).Message);
         }
 
         [Fact]
-        public void Job12_GetRecordsReconnectsAndLogsInAgain()
+        public void GetRecordsReconnectsAndLogsInAgain()
         {
             using KAcRepor repor = Login();
             standIn.Restart();
@@ -144,7 +144,7 @@ namespace KAcReporBD.Tests
         }
 
         [Fact]
-        public void Job13_DisposeClosesTheChannel()
+        public void DisposeClosesTheChannel()
         {
             KAcRepor repor = Login();
             repor.Dispose();
